@@ -75,8 +75,8 @@ public class VoucherBasesClient : BaseClient, IVoucherBasesClient
     }
 
     public async Task<CreateVoucherCommandResponse> CreateVoucher(
-        Guid outletId,
         Guid voucherBasisId,
+        Guid outletId,
         IXCorrelationIdProvider correlationIdProvider,
         CancellationToken cancellationToken)
     {
