@@ -34,8 +34,8 @@ public class VoucherBasesClientTests : IAsyncLifetime
 
     public async Task DisposeAsync() => await _service.DisposeAsync();
 
-    private IVoucherBasesClient Client(string password = "secret", double timeOut = 30) => new VoucherBasesClient(
-        Options.Create(new ClientOptions { Host = _service.Urls.Single(), UserName = "user", Password = password, TimeOut = timeOut }),
+    private IVoucherBasesClient Client(string password = "secret", string? host = null) => new VoucherBasesClient(
+        Options.Create(new ClientOptions { Host = host ?? _service.Urls.Single(), UserName = "user", Password = password, TimeOut = 30 }),
         Log.Logger);
 
     [Fact]
@@ -101,7 +101,8 @@ public class VoucherBasesClientTests : IAsyncLifetime
         var repeated = await Assert.ThrowsAsync<RequestException>(() => client.CreateSettlementReportVoucher(reportId, OutletId, _correlationIdProvider, token));
         Assert.Equal(HttpStatusCode.FailedDependency, repeated.StatusCode);
 
-        var timedOut = await Assert.ThrowsAsync<RequestException>(() => Client(timeOut: 0).GetVoucherBasis(SpringId, OutletId, _correlationIdProvider, token));
-        Assert.Equal(HttpStatusCode.FailedDependency, timedOut.StatusCode);
+        // An error without the trailer, here from a port where nothing listens.
+        var failed = await Assert.ThrowsAsync<RequestException>(() => Client(host: "http://127.0.0.1:1").GetVoucherBasis(SpringId, OutletId, _correlationIdProvider, token));
+        Assert.Equal(HttpStatusCode.FailedDependency, failed.StatusCode);
     }
 }
