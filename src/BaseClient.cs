@@ -73,9 +73,7 @@ public abstract class BaseClient : IDisposable
         var linkedCancellation = CancellationTokenSource.CreateLinkedTokenSource(timeoutCts.Token, cancellationToken);
 
         var callOptions = new Grpc.Core.CallOptions(headers: headers, cancellationToken: linkedCancellation.Token);
-        var callContext = new ProtoBuf.Grpc.CallContext(callOptions);
-        
-        return callContext;
+        return new ProtoBuf.Grpc.CallContext(callOptions);
     }
 
     protected async Task<T> ExecuteWithErrorHandlingAsync<T>(Func<Task<T>> call)
