@@ -146,7 +146,7 @@ public abstract class BaseClient : IDisposable
                     throw new NotFoundException(exceptionModel.ErrorCode, exceptionModel.Message);
                 case Grpc.Core.StatusCode.Unavailable:
                     // A null Timeout in the trailer throws InvalidOperationException here.
-                    throw new Shared.Exceptions.LockedException(exceptionModel.ObjectId, exceptionModel.ObjectType!, exceptionModel.Timeout!.Value);
+                    throw new LockedException(exceptionModel.ObjectId, exceptionModel.ObjectType!, exceptionModel.Timeout!.Value);
                 default:
                     throw new RequestException(HttpStatusCode.FailedDependency, exceptionModel.Message, exceptionModel);
             }
